@@ -1,0 +1,11 @@
+using System.Web.Script.Serialization;
+
+namespace Jallevo.HMRC.MTD
+{
+    public class JsonData
+    {
+        public string data { get; set; }
+
+    }
+
+}
