@@ -1,0 +1,25 @@
+// Stand-in server program: starts one of the stand-in services on a loopback port and serves
+// until it is stopped. Usage: StubServer.exe <service> <port> [the service's arguments]
+using System;
+using System.Threading;
+
+namespace Stubs
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            StubService service;
+            switch (args.Length > 1 ? args[0] : "")
+            {
+                default:
+                    Console.WriteLine("StubServer.exe <service> <port> [arguments]; see README.md");
+                    return 1;
+            }
+            service.Start(int.Parse(args[1]));
+            Console.WriteLine(args[0] + " listening at " + service.Address);
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+    }
+}
