@@ -14,9 +14,10 @@ static partial class Program
         Array.Copy(args, args.Length - rest.Length, rest, 0, rest.Length);
         switch (part)
         {
+            case "merger": Merger(rest); break;
             case "validator": Validator(rest); break;
             default:
-                Console.WriteLine("Examples.exe validator|... <arguments>; see README.md");
+                Console.WriteLine("Examples.exe merger|validator <arguments>; see README.md");
                 return 1;
         }
         return 0;
