@@ -29,6 +29,7 @@ namespace Stubs
             Address = "http://127.0.0.1:" + port + "/";
             listener = new HttpListener();
             listener.Prefixes.Add(Address);
+            listener.Prefixes.Add("http://localhost:" + port + "/");
             listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
         }
