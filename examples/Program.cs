@@ -16,8 +16,9 @@ static partial class Program
         {
             case "merger": Merger(rest); break;
             case "validator": Validator(rest); break;
+            case "updates": Updates(rest); break;
             default:
-                Console.WriteLine("Examples.exe merger|validator <arguments>; see README.md");
+                Console.WriteLine("Examples.exe merger|updates|validator <arguments>; see README.md");
                 return 1;
         }
         return 0;
