@@ -14,6 +14,7 @@ static partial class Program
         Array.Copy(args, args.Length - rest.Length, rest, 0, rest.Length);
         switch (part)
         {
+            case "outlook": Outlook(rest); break;
             case "validator": Validator(rest); break;
             default:
                 Console.WriteLine("Examples.exe validator|... <arguments>; see README.md");
