@@ -16,6 +16,7 @@ static partial class Program
         {
             case "outlook": Outlook(rest); break;
             case "validator": Validator(rest); break;
+            case "tracker": Tracker(rest); break;
             default:
                 Console.WriteLine("Examples.exe validator|... <arguments>; see README.md");
                 return 1;
