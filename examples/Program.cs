@@ -14,11 +14,13 @@ static partial class Program
         Array.Copy(args, args.Length - rest.Length, rest, 0, rest.Length);
         switch (part)
         {
+            case "updates": Updates(rest); break;
+            case "outlook": Outlook(rest); break;
             case "merger": Merger(rest); break;
             case "validator": Validator(rest); break;
-            case "updates": Updates(rest); break;
+            case "tracker": Tracker(rest); break;
             default:
-                Console.WriteLine("Examples.exe merger|updates|validator <arguments>; see README.md");
+                Console.WriteLine("Examples.exe updates|outlook|merger|validator|tracker <arguments>; see README.md");
                 return 1;
         }
         return 0;

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using Jallevo.ZenlaNia.SoftwareUpdates;
 using Stubs;
@@ -65,10 +63,6 @@ public class UpdatesTests : IClassFixture<UpdatesTests.Server>
     [Fact]
     public void NoServiceGivesTheCallFailure()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Assert.StartsWith("Couldn't make the web service call", Updates(url: "http://127.0.0.1:" + port + "/").GetServerHandShake());
+        Assert.StartsWith("Couldn't make the web service call", Updates(url: "http://127.0.0.1:" + StubService.FreePort() + "/").GetServerHandShake());
     }
 }

@@ -19,19 +19,23 @@ namespace Stubs
         // Port 0 takes a free port.
         public void Start(int port = 0)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
+            if (port == 0) port = FreePort();
             Address = "http://127.0.0.1:" + port + "/";
             listener = new HttpListener();
             listener.Prefixes.Add(Address);
             listener.Prefixes.Add("http://localhost:" + port + "/");
             listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
+        }
+
+        // A loopback port where nothing listens.
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         public void Stop()
