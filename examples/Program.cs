@@ -15,6 +15,7 @@ static partial class Program
         switch (part)
         {
             case "validator": Validator(rest); break;
+            case "transfer": Transfer(rest); break;
             default:
                 Console.WriteLine("Examples.exe validator|... <arguments>; see README.md");
                 return 1;
