@@ -18,9 +18,10 @@ static partial class Program
             case "outlook": Outlook(rest); break;
             case "merger": Merger(rest); break;
             case "validator": Validator(rest); break;
+            case "transfer": Transfer(rest); break;
             case "tracker": Tracker(rest); break;
             default:
-                Console.WriteLine("Examples.exe updates|outlook|merger|validator|tracker <arguments>; see README.md");
+                Console.WriteLine("Examples.exe updates|outlook|merger|validator|transfer|tracker <arguments>; see README.md");
                 return 1;
         }
         return 0;
