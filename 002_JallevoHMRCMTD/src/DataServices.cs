@@ -14,15 +14,15 @@ namespace Jallevo.HMRC.MTD {
         /// Set eagerly by the constructor, so the getter's null check only matters after the setter
         /// has been given null.
         /// </summary>
-        VatDataService _vatdataservice = null;
+        JsonDataService _vatdataservice = null;
 
         /// <summary>
         /// Created on first access if null, so reads never return null.
         /// </summary>
-        public VatDataService VatDataService {
+        public JsonDataService VatDataService {
             get {
                 if (_vatdataservice == null) {
-                    _vatdataservice = new VatDataService();
+                    _vatdataservice = new JsonDataService();
                 }
                 return _vatdataservice;
             }
@@ -52,7 +52,7 @@ namespace Jallevo.HMRC.MTD {
 
         public DataServices() {
 
-            _vatdataservice = new VatDataService();
+            _vatdataservice = new JsonDataService();
 
         }
 

@@ -8,6 +8,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Microsoft.CSharp.RuntimeBinder;
+using Jallevo.ZenlaNia.SoftwareUpdates;
 
 
 namespace Jallevo.HMRC.MTD
@@ -111,7 +112,7 @@ namespace Jallevo.HMRC.MTD
         //12Aug2018
         public Customer Customer { get; set; }
         public Product Product { get; set; }
-        private Software Software { get; set; }
+        private Software Software { get; set; } = new Software();
         private string AccessToken { get; set; }
         private string ServerMessage { get; set; }
         private string FreshToken { get; set; }
@@ -948,7 +949,7 @@ namespace Jallevo.HMRC.MTD
             var jsonEmployment = jsonIn.Serialize(_Employment);
 
             string access_token = _getToken();
-            var postReq = new requestBroker<httpGet>() { baseUri = BaseUri, endPoint = SABusinessUri, token = access_token };
+            var postReq = new requestBroker<httpPost>() { baseUri = BaseUri, endPoint = SABusinessUri, token = access_token };
             var request = postReq.GetRequest();
             var data = Encoding.ASCII.GetBytes(jsonEmployment);
             request.ContentLength = data.Length;
@@ -1372,9 +1373,9 @@ namespace Jallevo.HMRC.MTD
 
         //12Aug2018
         public string GetCurrentVersion() {
-            // Software, Customer and Product must all be set before this call, or it throws
-            // NullReferenceException.
-            return this.Software.GetVersion(this.Customer.UserName, this.Product.ID, this.Customer.ServicesURL, this.Customer.Password);
+            // Customer and Product must both be set before this call, or it throws
+            // NullReferenceException. Customer.CustNo goes in as the account number.
+            return this.Software.GetVersion(this.Customer.UserName, this.Product.ID, this.Customer.ServicesURL, this.Customer.Password, this.Customer.CustNo);
         }
     }
 }

@@ -16,3 +16,20 @@ namespace Jallevo.HMRC.MTD {
 
     }
 }
+
+namespace Jallevo.HMRC.MTD {
+    /// <summary>
+    /// Service names requested when creating an organisation test user.
+    /// </summary>
+    public class organisation {
+        public string[] serviceNames = new string[] { "corporation-tax", "paye-for-employers", "submit-vat-returns", "mtd-vat" };
+    }
+
+    /// <summary>
+    /// Test user JSON that a caller may supply; when empty Hello sends the default service names.
+    /// </summary>
+    public class TestUser {
+        public string Agent { get; set; }
+        public string Organisation { get; set; }
+    }
+}

@@ -18,3 +18,26 @@ namespace Jallevo.HMRC.MTD {
 
 
 }
+
+namespace Jallevo.HMRC.MTD {
+    /// <summary>
+    /// The details of a self-employment business, as HMRC takes them.
+    /// </summary>
+    public class comp {
+        public string commencementDate { get; set; }
+        public string tradingName { get; set; }
+        public string businessDescription { get; set; }
+        public string businessAddressLineOne { get; set; }
+        public string businessAddressLineTwo { get; set; }
+        public string businessAddressLineThree { get; set; }
+        public string businessAddressLineFour { get; set; }
+        public string businessPostcode { get; set; }
+    }
+
+    /// <summary>
+    /// Period JSON that a caller may supply; when empty Hello sends the figures of DataServices.
+    /// </summary>
+    public class SelfAssessment {
+        public string SelfEmployment { get; set; }
+    }
+}
