@@ -12,6 +12,7 @@ namespace Stubs
             StubService service;
             switch (args.Length > 1 ? args[0] : "")
             {
+                case "hmrc": service = new HmrcService(args[2], args[3], args[4]); break;
                 default:
                     Console.WriteLine("StubServer.exe <service> <port> [arguments]; see README.md");
                     return 1;
