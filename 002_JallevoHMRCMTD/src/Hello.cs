@@ -162,11 +162,11 @@ namespace Jallevo.HMRC.MTD
             { token = ServerToken; }
             string uri = "test/fraud-prevention-headers/validate";
             ProcessID = ACTIVITY_HeadersValidation;
-            return _getSync(uri);
+            return _getSync(uri, token);
             //return what regardless
         }
 
-        private string _getSync(string uri)
+        private string _getSync(string uri, string token)
         {
             int success = 0;
             int action = 200;
@@ -174,7 +174,7 @@ namespace Jallevo.HMRC.MTD
             {
                 var rB = new requestBroker<httpGet>() { baseUri = this.BaseUri,
                     endPoint = uri,
-                    token = this.AccessToken,
+                    token = token,
                     queryString = this.QueryString,
                     screenResolution = this.ScreenResolution,
                     windowSize = this.WindowSize,
@@ -320,7 +320,7 @@ namespace Jallevo.HMRC.MTD
         private void LogResponse(string message)
         { Subscribe("Response time: " + DateTime.Now.ToLongTimeString().ToString() + " : " + message); }
         private string _liabilitiesUri()
-        { return this.LiabilitiesUri; }
+        { return this.LiabilitiesUri.Replace("{vrn}", Vrn); }
         private string _getVatLiabilities()
         {
             // The dates are appended unescaped, for example "?from=2018-01-01&to=2018-04-30" with
@@ -334,7 +334,7 @@ namespace Jallevo.HMRC.MTD
         private string _obligStatus()
         { return ObligationStatus; }
         private string _obligUri()
-        { return ObligationUri; }
+        { return ObligationUri.Replace("{vrn}", Vrn); }
         private string _getVatObligations()
         {
             // The dates and status are appended unescaped. They are expected in the form
@@ -654,6 +654,7 @@ namespace Jallevo.HMRC.MTD
                 var response = (HttpWebResponse)request.GetResponse();
 
                 ProgressUpdate = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
             }
 
             catch (WebException e)
@@ -705,6 +706,7 @@ namespace Jallevo.HMRC.MTD
                 var response = (HttpWebResponse)request.GetResponse();
 
                 ProgressUpdate = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
             }
             catch (WebException e)
             {
@@ -825,6 +827,7 @@ namespace Jallevo.HMRC.MTD
 
                 var response = (HttpWebResponse)request.GetResponse();
                 jsonResponse = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
                 //transfer data to Agent class
                 TestOrganisation = jsonResponse;
             }
@@ -867,6 +870,7 @@ namespace Jallevo.HMRC.MTD
 
                 var response = (HttpWebResponse)request.GetResponse();
                 jsonResponse = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
                 TestOrganisation = jsonResponse;
             }
             catch (WebException e)
@@ -913,6 +917,7 @@ namespace Jallevo.HMRC.MTD
 
                 var response = (HttpWebResponse)request.GetResponse();
                 jsonResponse = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
                 TestOrganisation = jsonResponse;
             }
             catch (WebException e)
@@ -964,6 +969,7 @@ namespace Jallevo.HMRC.MTD
 
                 var response = (HttpWebResponse)request.GetResponse();
                 ProgressUpdate = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
             }
             catch (WebException e)
             {
@@ -1007,6 +1013,7 @@ namespace Jallevo.HMRC.MTD
 
                 var response = (HttpWebResponse)request.GetResponse();
                 jsonResponse = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                response.Close();
                 TestUser = jsonResponse;
             }
             catch (WebException e)
