@@ -169,8 +169,11 @@ public class HelloTests : IClassFixture<HelloTests.Server>
     public void SelfAssessmentBusinessIsCreatedListedAndUpdated()
     {
         var hello = User();
-        Assert.Equal("not updated", hello.UpdateaSABusiness());
         hello.Empid = (string)JObject.Parse(hello.CreateSABusiness())["id"];
+        string ni = hello.Ni;
+        hello.Ni = null;
+        Assert.Equal("not updated", hello.UpdateaSABusiness());
+        hello.Ni = ni;
         Assert.Contains(hello.Empid, Completed(hello, () => hello.ListSABusiness()));
         Assert.Contains("Example Unlimited.", Completed(hello, () => hello.GetaSABusiness()));
         Assert.Equal("updated", hello.UpdateaSABusiness());

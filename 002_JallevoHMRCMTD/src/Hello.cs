@@ -593,6 +593,7 @@ namespace Jallevo.HMRC.MTD
             {
                 requestStream.Write(data, 0, data.Length);
                 requestStream.Close();
+                request.GetResponse().Close();
             }
             catch (WebException E)
             {

@@ -41,6 +41,9 @@ namespace Jallevo.HMRC.MTD {
         }
 
         public static string ScalingFactor() {
+            // Windows Forms opens the display first, for Mono's drawing to share: where drawing
+            // opens its own, that fails now and then on a busy machine.
+            GetColourDepth();
             using (Graphics g = Graphics.FromHwnd(IntPtr.Zero)) {
                 return (g.DpiX / 96f).ToString(CultureInfo.InvariantCulture);
             }

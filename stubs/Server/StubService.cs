@@ -68,6 +68,9 @@ namespace Stubs
 
         protected static void Reply(HttpListenerContext context, int status, string contentType, string body)
         {
+            // Mono's HttpWebRequest fails a body write that is still finishing when a quick answer
+            // closes the connection; a short pause lets the caller's write end first.
+            if (context.Request.HasEntityBody) Thread.Sleep(50);
             byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
             context.Response.StatusCode = status;
             context.Response.ContentType = contentType + "; charset=utf-8";
