@@ -19,6 +19,7 @@ static partial class Program
         hello.ClientID = args[1];
         hello.ClientSecret = args[2];
         hello.ServerToken = args[3];
+        hello.EventsLog = true; // requests and answers go to MTD.log in LocalApplicationData/Jallevo/MTD
         // dynamic can't add a handler to OperationCompleted (a lambda has no delegate type, and the
         // event's delegate type is hidden from COM), so the handler is made for the event's type.
         EventInfo ev = ((object)hello).GetType().GetEvent("OperationCompleted");
@@ -47,6 +48,40 @@ static partial class Program
         hello.PeriodKey = "18A1";
         hello.ViewVATReturn();
         Completed();
+        Console.WriteLine("ValidateHeaders: " + hello.ValidateHeaders());
+
+        // A self-employment business for a test individual, and a period of its figures.
+        hello.Ni = Regex.Match((string)hello.CreateUser(), "\"nino\":\"(\\w+)\"").Groups[1].Value;
+        hello.Empid = Regex.Match((string)hello.CreateSABusiness(), "\"id\":\"(\\w+)\"").Groups[1].Value;
+        hello.ListSABusiness();
+        Completed();
+        hello.CreateSEUpdatePeriods();
+        Console.WriteLine("CreateSEUpdatePeriods: " + hello.GetCompany());
+        hello.GetBusinessPeriods();
+        Completed();
+
+        // Hello.GetCurrentVersion goes through part 001: [<updatesUrl> <user> <password> <account> <productId>]
+        if (args.Length > 8)
+        {
+            hello.Customer = new Jallevo.ZenlaNia.SoftwareUpdates.Customer { ServicesURL = args[4], UserName = args[5], Password = args[6], CustNo = int.Parse(args[7]) };
+            hello.Product = new Jallevo.ZenlaNia.SoftwareUpdates.Product { ID = int.Parse(args[8]) };
+            Console.WriteLine("GetCurrentVersion: " + hello.GetCurrentVersion());
+        }
+    }
+
+    // Examples.exe mtd <figures.xml> <vatreturn.xml>: the jobs that need no server.
+    static void Mtd(string[] args)
+    {
+        dynamic hello = Create("Jallevo.MTD2018");
+        Console.WriteLine("ValidJson: " + hello.ValidJson());
+        hello.RequestDataServices();
+        hello.DataServices.sourceFile = args[0];
+        Console.WriteLine("ReadFromFile: " + hello.DataServices.ReadFromFile() + ", Inspect: " + hello.DataServices.Inspect());
+        hello.DataServices.VatDataService.sourceFile = args[1];
+        Console.WriteLine("VatDataService.GetData: " + hello.DataServices.VatDataService.GetData());
+        dynamic key = Create("Jallevo.MTD2018.Key");
+        Console.WriteLine("IsJson: " + key.IsJson(hello.ValidJson()) + ", GenerateDeviceID: " + key.GenerateDeviceID());
+        Console.WriteLine("GetKey with another phrase: '" + key.GetKey("another phrase") + "'");
     }
 
     static void Completed()

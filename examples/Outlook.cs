@@ -20,5 +20,9 @@ static partial class Program
         {
             Console.WriteLine("send: " + e.GetType().Name + ": " + e.Message);
         }
+        // Whether Outlook is registered: Mono has no COM registry, so this throws here.
+        try { Console.WriteLine("Installed: " + outlook.Installed()); }
+        catch (Exception e) { Console.WriteLine("Installed: " + e.GetType().Name + ": " + e.Message); }
+        Console.WriteLine("sendEmailViaOutlook: " + Jallevo.Outlook64.OfficeOutlook.sendEmailViaOutlook("", args[0], args[1], args[2], args[3], Jallevo.Outlook64.OfficeOutlook.BodyType.PlainText));
     }
 }

@@ -16,13 +16,14 @@ static partial class Program
         {
             case "updates": Updates(rest); break;
             case "hmrc": Hmrc(rest); break;
+            case "mtd": Mtd(rest); break;
             case "outlook": Outlook(rest); break;
             case "merger": Merger(rest); break;
             case "validator": Validator(rest); break;
             case "transfer": Transfer(rest); break;
             case "tracker": Tracker(rest); break;
             default:
-                Console.WriteLine("Examples.exe updates|hmrc|outlook|merger|validator|transfer|tracker <arguments>; see README.md");
+                Console.WriteLine("Examples.exe updates|hmrc|mtd|outlook|merger|validator|transfer|tracker <arguments>; see README.md");
                 return 1;
         }
         return 0;

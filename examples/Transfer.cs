@@ -15,6 +15,7 @@ static partial class Program
         string result = api.SendFileToWebServer("CUT", "", "", "", "AB", "", "", args[1], args[0], "Tag", "2", "Main", "1", "Example", ref errors);
         Console.WriteLine("SendFileToWebServer: " + result);
         if (result == "PROCESSING") Console.WriteLine(StatusLines("__fpmsmtomSenderstatusLOG.sig"));
+        Console.WriteLine("ChangeURIDebug: " + api.ChangeURIDebug(args[0], ref errors));
         Console.WriteLine("ConfirmSentFileToWebServer: " + api.ConfirmSentFileToWebServer("CUT", "", "", "", "AB", "", "", args[1], args[0], "Tag", "2", "Main", "1", ref errors));
         Console.WriteLine("ReceiveFileFromWebServerValidate: " + api.ReceiveFileFromWebServerValidate("CUT", "", "", "", "AB", "", "", name, serial, args[0], "Tag", "2", "Main", "1", ref errors));
         result = api.ReceiveFileFromWebServer("CUT", "", "", "", "AB", "", "", name, serial, "Main", "1", "2", args[2], args[0], ref errors);
