@@ -49,6 +49,15 @@ public class MtdDataTests
     }
 
     [Fact]
+    public void GetIncomes2GivesTheCarListAsJson()
+    {
+        // Under Mono with MONO_IOMAP the fixed Windows path is C:/Temp/myXMLFile2.xml in the working folder.
+        Directory.CreateDirectory("C:/Temp");
+        File.WriteAllText("C:/Temp/myXMLFile2.xml", "<VFPData><Cars><Car><StockNumber>1020</StockNumber><Make>Nissan</Make><Model>Sentra</Model></Car></Cars></VFPData>");
+        Assert.Contains("\"Make\":\"Nissan\"", new DataServices().getIncomes2());
+    }
+
+    [Fact]
     public void VatDataServiceGivesTheSavedReturnAsJson()
     {
         var vat = new DataServices().VatDataService;

@@ -97,6 +97,16 @@ public class TransferTests : IDisposable
         Assert.Equal("0x8100-9A9A-5000", Send(Path.Combine(folder, "none.bin"), service.Address));
     }
 
+    [Fact]
+    public void ChangeURIDebugChangesTheLastSendersAddress()
+    {
+        Send(Path.Combine(folder, "none.bin"), service.Address);
+        string message = "";
+        Assert.False(api.ChangeURIDebug("ftp://127.0.0.1/", ref message));
+        Assert.Contains("ftp://127.0.0.1/", message);
+        Assert.True(api.ChangeURIDebug(service.Address, ref message));
+    }
+
     [Theory]
     [InlineData("transfer.example/mtom")]
     [InlineData("ftp://127.0.0.1/")]
