@@ -1,11 +1,9 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Jallevo.HMRC.MTD;
-using Jallevo.ZenlaNia.SoftwareUpdates;
 using Newtonsoft.Json.Linq;
 using Stubs;
 using Xunit;
@@ -195,17 +193,5 @@ public class HelloTests : IClassFixture<HelloTests.Server>
         Assert.Contains("2000.5", Completed(hello, () => hello.GetAselfEmploymentUpdatePeriod()));
         Assert.Contains("\"met\":true", Completed(hello, () => hello.GetBusinessObligations()));
         Assert.EndsWith(" : {}", Completed(hello, () => hello.GetASelfEmploymentAnnualSummary()));
-    }
-
-    [Fact]
-    public void CurrentVersionComesThroughPart001()
-    {
-        string data = Path.GetTempFileName();
-        File.WriteAllText(data, "<updates><customer user='ann' password='pw' account='1001'/><product id='7' code='ZN7' version='2.1.0' released='2024-03-01' installer=''/></updates>");
-        var service = new UpdateService(data);
-        service.Start(0);
-        var hello = new Hello { Customer = new Customer { ServicesURL = service.Address + "ProductReleaseDetails.asmx", UserName = "ann", Password = "pw", CustNo = 1001 },
-            Product = new Product { ID = 7 } };
-        Assert.Contains(">2.1.0</Version>", hello.GetCurrentVersion());
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using Jallevo.HMRC.MTD;
 using Jallevo.ZenlaNia.SoftwareUpdates;
 using Stubs;
 using Xunit;
@@ -64,5 +65,15 @@ public class UpdatesTests : IClassFixture<UpdatesTests.Server>
     public void NoServiceGivesTheCallFailure()
     {
         Assert.StartsWith("Couldn't make the web service call", Updates(url: "http://127.0.0.1:" + StubService.FreePort() + "/").GetServerHandShake());
+    }
+
+    // Part 002's Hello reaches the same service through part 001; both share ServiceAssist's
+    // user and password, so this runs in this class, one test after another.
+    [Fact]
+    public void HelloCurrentVersionComesThroughPart001()
+    {
+        var updates = Updates();
+        var hello = new Hello { Customer = updates.Customer, Product = updates.Product };
+        Assert.Contains(">2.1.0</Version>", hello.GetCurrentVersion());
     }
 }
