@@ -78,6 +78,8 @@ public class HelloTests : IClassFixture<HelloTests.Server>
         Assert.StartsWith("1 : 2 : ", Completed(hello, () => hello.RefreshToken()));
         var none = new Hello();
         Assert.Equal("0 : 2 : Error 1001 - Client ID is not valid", Completed(none, () => none.RefreshToken()));
+        var offline = new Hello { BaseUri = "http://127.0.0.1:" + StubService.FreePort() + "/" };
+        Assert.StartsWith("0 : 1 : ", Completed(offline, () => offline.SetCode("code")));
     }
 
     [Fact]
@@ -167,6 +169,8 @@ public class HelloTests : IClassFixture<HelloTests.Server>
     public void SelfAssessmentBusinessIsCreatedListedAndUpdated()
     {
         var hello = User();
+        hello.Empid = "none";
+        Assert.Equal("not updated", hello.UpdateaSABusiness());
         hello.Empid = (string)JObject.Parse(hello.CreateSABusiness())["id"];
         string ni = hello.Ni;
         hello.Ni = null;

@@ -119,6 +119,7 @@ public class MtdDataTests
     [Fact]
     public void GetRequestCarriesTheFraudPreventionHeaders()
     {
+        System.Windows.Forms.Clipboard.SetText("the user's text");
         var request = new requestBroker<httpGet> { baseUri = "http://localhost/", endPoint = "test/fraud-prevention-headers/validate",
             queryString = "?a=1", token = "tok", screenResolution = "width=1920&height=1080", windowSize = "width=800&height=600",
             license = "L1", productVersion = "2.0", clientDeviceID = "dev-1" }.GetRequest();
@@ -137,5 +138,6 @@ public class MtdDataTests
         Assert.Equal("Jallevo%20Business%20Manager=L1", h["Gov-Vendor-License-IDs"]);
         Assert.Matches(@"^([0-9a-f]{2}(%3A[0-9a-f]{2}){5}(,|$))*$", h["Gov-Client-Mac-Addresses"]);
         Assert.NotNull(h["Gov-Client-Local-IPs"]);
+        Assert.Equal("the user's text", System.Windows.Forms.Clipboard.GetText());
     }
 }

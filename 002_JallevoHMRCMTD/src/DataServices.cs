@@ -325,10 +325,10 @@ namespace Jallevo.HMRC.MTD {
                 string filepath = @"C:\Temp\myXMLFile2.xml";
 
                 System.Xml.Serialization.XmlSerializer xs = new System.Xml.Serialization.XmlSerializer(typeof(CarCollection));
-                System.IO.StreamReader sr = new System.IO.StreamReader(filepath);
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(filepath)) {
 
-                data = (CarCollection)xs.Deserialize(sr);
-                sr.Close();
+                    data = (CarCollection)xs.Deserialize(sr);
+                }
 
                 jsonise json = new jsonise();
 

@@ -547,6 +547,7 @@ namespace Jallevo.HMRC.MTD
                                 { ProgressUpdate = sr.ReadToEnd(); }
                          }
                 }
+                else { ProgressUpdate = e.Message; LogResponse(ProgressUpdate); }
             }
             catch (Exception ex)
             {
@@ -566,14 +567,15 @@ namespace Jallevo.HMRC.MTD
         {
             string output = "not updated";
             // Both Empid and Ni must be non-empty. Otherwise no request is sent and "not updated"
-            // comes back. "updated" means only that the request was started, not that it
-            // succeeded.
+            // comes back. "updated" means that the server accepted the update; when it did not,
+            // "not updated" comes back and ProgressUpdate holds the reason.
             if (Empid != null && Empid != string.Empty && Ni != null && Ni != string.Empty)
             {
                 jsonise js = new jsonise();
                 var postData = js.Serialize(_updatedBusiness());
+                ProgressUpdate = "";
                 _updateaSABusiness(postData);
-                output = "updated";
+                if (ProgressUpdate == string.Empty) output = "updated";
             }
             return output;
         }
@@ -603,6 +605,7 @@ namespace Jallevo.HMRC.MTD
                     ProgressUpdate = string.Format("Remote server call {0} {1} resulted in a http error {2} {3}.",
                                              request.Method, endPoint,
                                              response.StatusCode, response.StatusDescription);
+                    response.Close();
                 }
                 else
                 {
@@ -1087,8 +1090,8 @@ namespace Jallevo.HMRC.MTD
             }
             catch (System.Net.WebException ex)
             {
-                // When the failure has no response, nothing here changes ProgressUpdate. The
-                // callback then carries whatever it held before.
+                // When the failure has no response, the callback carries the exception message.
+                ProgressUpdate = ex.Message;
                 if (ex.Response != null)
                 {
                     LogResponse("RefreshToken exchange failed: " + ex.Message);
@@ -1099,10 +1102,9 @@ namespace Jallevo.HMRC.MTD
                             using (StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
                             {
                                 var responses = await reader.ReadToEndAsync();
-                                // On a protocol error AccessToken holds the server's error text.
-                                // ProgressUpdate adds the request body after " : ".
-                                AccessToken = responses;
-                                ProgressUpdate = AccessToken + " : " + tokenRequestBody;
+                                // On a protocol error AccessToken keeps what it held. ProgressUpdate
+                                // holds the server's error text and the request body after " : ".
+                                ProgressUpdate = responses + " : " + tokenRequestBody;
                             }
                     }
                     else
@@ -1149,11 +1151,11 @@ namespace Jallevo.HMRC.MTD
             tokenRequest.Accept = "Accept=text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
             byte[] _byteVersion = Encoding.ASCII.GetBytes(tokenRequestBody);
             tokenRequest.ContentLength = _byteVersion.Length;
-            Stream stream = tokenRequest.GetRequestStream();
-            await stream.WriteAsync(_byteVersion, 0, _byteVersion.Length);
-            stream.Close();
 
              try {
+               Stream stream = tokenRequest.GetRequestStream();
+               await stream.WriteAsync(_byteVersion, 0, _byteVersion.Length);
+               stream.Close();
                WebResponse tokenResponse = await tokenRequest.GetResponseAsync();
                 using (System.IO.StreamReader reader = new System.IO.StreamReader(tokenResponse.GetResponseStream()))
                 {
@@ -1165,29 +1167,29 @@ namespace Jallevo.HMRC.MTD
                     FreshToken = tokenEndpointDecoded["refresh_token"];
                     ExpiresIn = tokenEndpointDecoded["expires_in"];
                     success = 1;
+                    ProgressUpdate = AccessToken;
                     LogResponse("Code exchange passed");
                  }
              }
              catch (System.Net.WebException ex)
              {
                 LogResponse("Code exchange failed: " + ex.Message);
+                ProgressUpdate = ex.Message;
                 if (ex.Status == System.Net.WebExceptionStatus.ProtocolError)
                 {
                     if (ex.Response is HttpWebResponse response)
                         using (StreamReader reader = new System.IO.StreamReader(response.GetResponseStream()))
                         {
                             var responseText = await reader.ReadToEndAsync();
-                            // On a protocol error the server's error body is stored in
-                            // AccessToken. Anything that reads AccessToken afterwards sees that
-                            // text.
-                            AccessToken = responseText;
+                            // On a protocol error the server's error body is reported; AccessToken
+                            // keeps what it held.
+                            ProgressUpdate = responseText;
                         }
                 }                
             }
-            // Action 1 marks the code exchange. The text reported is AccessToken, so after a
-            // protocol error the callback carries the error body read into AccessToken instead of
-            // a token.
-            FireDelegate(success + " : " + action + " : " + AccessToken);
+            // Action 1 marks the code exchange. The text reported is the new access token, or
+            // the error body (or message) after a failure.
+            FireDelegate(success + " : " + action + " : " + ProgressUpdate);
         }
 
         private Task<string> GetToken( bool localhost )
@@ -1262,8 +1264,8 @@ namespace Jallevo.HMRC.MTD
                 System.Diagnostics.Process.Start(_getOauthCodeUri());
             }else
             {
-                // This path always sends the plain desktop redirect URI, whatever RedirectType is.
-                HMRCperformCodeExchange(Code, Code_Verifier, RedirectUriDesktop);
+                // As SetCode, this sends the redirect URI that RedirectType gives.
+                GetToken();
             }
             return Task.FromResult("");
         }

@@ -37,7 +37,7 @@ namespace Jallevo.HMRC.MTD {
             oHTTPRequest.ProtocolVersion = System.Net.HttpVersion.Version10;
 
 
-            oHTTPRequest.ContentType = "application / x - www - form - urlencoded";
+            oHTTPRequest.ContentType = "application/x-www-form-urlencoded";
 
             return oHTTPRequest;
 

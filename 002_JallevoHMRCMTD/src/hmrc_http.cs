@@ -77,7 +77,7 @@ namespace Jallevo.HMRC.MTD {
 
                 oHTTPRequest.Headers["Gov-Client-Mac-Addresses"] = vatRequestHeaders.GetMacAddresses();
 
-                System.Windows.Forms.Clipboard.SetText(trackingString);
+                System.Diagnostics.Debug.WriteLine(trackingString);
 
             } catch (Exception e) {
                 error = e.ToString();
