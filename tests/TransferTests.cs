@@ -89,6 +89,14 @@ public class TransferTests : IDisposable
         Assert.Contains("Receiver completed!", log);
         Assert.DoesNotContain("MISMATCH", log);
         Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(Path.Combine(restore, "backup.bin")));
+
+        // A stored copy that no longer has the serial number is flagged, though a validate comes in meanwhile.
+        byte[] changed = new byte[1000000];
+        new Random(7).NextBytes(changed);
+        File.WriteAllBytes(Path.Combine(folder, "store", "C_123", "P_AB", "S_Main", "S_2", "backup.bin"), changed);
+        Assert.Equal("PROCESSING", Restore("backup.bin"));
+        Validate(MTOM_API.CalculateFileSerialNumber(source));
+        Assert.Contains("MISMATCH", Log("__fpmsmtomReceiverstatusLOG.sig"));
     }
 
     [Fact]

@@ -742,8 +742,9 @@ namespace TordaFen
                     ReceiverProgressWriteFile(sCurrentStatus, true, true, true);
                 }
             }
-            //check the downloaded file's serial number against the requested one
-            if (this.MTOM_DataTransferReceiver._CompareFileHash != this.MTOM_DataTransferReceiver._LocalFileHash)
+            //check the downloaded file's serial number against the requested one, on the receiver that finished
+            Net_MTOM_API.DataTransferReceiver receiver = (Net_MTOM_API.DataTransferReceiver)sender;
+            if (receiver._CompareFileHash != receiver._LocalFileHash)
             {
                 sCurrentStatus = "FILE DOWNLOAD MISMATCH SERIAL NUMBER WITH REQUESTOR SUPPLIED SERIAL NUMBER - TRANSFER INVALID!! -- DO NOT USE!!";
                 ReceiverStatusWriteFile(sCurrentStatus, true, true, true);
