@@ -34,6 +34,12 @@ public class PdfMergerTests
 
         Assert.True(merger.Merge());
         Assert.Equal(3, PdfReader.Open(output, PdfDocumentOpenMode.Import).PageCount);
+
+        // An output in the searched folder is not merged into the next run.
+        merger.Filename = Path.Combine(folder, "merged.pdf");
+        merger.Merge();
+        Assert.True(merger.Merge());
+        Assert.Equal(3, PdfReader.Open(merger.Filename, PdfDocumentOpenMode.Import).PageCount);
     }
 
     [Fact]

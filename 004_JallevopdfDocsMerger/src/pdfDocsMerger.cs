@@ -30,6 +30,8 @@ namespace Jallevo.pdfDocsMerger
             
             foreach (string pdf in pdfs)
             {
+                // The output of an earlier run, when it lies in the searched folder, is not merged again.
+                if (string.Equals(Path.GetFullPath(pdf), Path.GetFullPath(Filename), StringComparison.OrdinalIgnoreCase)) continue;
                 // Import mode is required so pages can be added to another document; each file is
                 // opened here, and a password-protected or damaged PDF throws and aborts the whole
                 // merge.
