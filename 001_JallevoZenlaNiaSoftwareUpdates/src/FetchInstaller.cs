@@ -27,7 +27,7 @@ namespace Jallevo.ZenlaNia.SoftwareUpdates {
             catch (Exception ex)
             {
                
-                return ex.ToString().Contains("actively refused") ? "Web Service failure: Server OFFLINE or connection related problem" : "Couldn't make the web service call: Check the specified url is valid";
+                return ex.ToString().Contains("actively refused") ? "Web Service failure: Server OFFLINE or connection related problem" : "Couldn't make the web service call: " + ex.Message;
                 
 
             }
