@@ -97,6 +97,7 @@ namespace Jallevo.XML.Utilities
 		{
 			try 
 			{
+				errorState = false;
 				xmlFileName = TargetXMLFileName ;
 				schemaFileName = ValidationSchemaFileName ;
 				sr = new StreamReader(xmlFileName) ;
@@ -109,6 +110,7 @@ namespace Jallevo.XML.Utilities
 			{
 				errorState = true;
 				failureMessage = e.Message;
+				CloseStreams();
 			}
 			return;
 
@@ -130,6 +132,7 @@ namespace Jallevo.XML.Utilities
 				{
 					errorState = true;
 					failureMessage = e.Message;
+					CloseStreams();
 				}
 			}
 			return;
