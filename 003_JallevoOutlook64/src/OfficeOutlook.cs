@@ -149,7 +149,7 @@ namespace Jallevo.Outlook64
             // silently, yet the default subject below is still applied because a path was given.
             if (!String.IsNullOrWhiteSpace(this.attachment)) {
                 if (File.Exists(this.attachment)) {
-                    string[] validExtentions = { ".txt", ".pdf", ".xls", ".xlsx", ".doc", ".docx", ".htm", ".html", ".zip", ".7zip" };
+                    string[] validExtentions = { ".txt", ".pdf", ".xls", ".xlsx", ".doc", ".docx", ".htm", ".html", ".zip", ".7z" };
                     // The extension is lowercased before the lookup, so ".PDF" matches ".pdf". A
                     // path without an extension gives "" and is never attached.
                     string ext = Path.GetExtension(this.attachment).ToLower();
@@ -226,7 +226,7 @@ namespace Jallevo.Outlook64
                         if (String.IsNullOrWhiteSpace(address) == false && address.IndexOf('@') != -1) {
                             mail.Recipients.Add(address.Trim());
                         }
-                        else {
+                        else if (!String.IsNullOrWhiteSpace(address)) {
                             throw new Exception("Bad to-address: " + sToAddress);
                         }
                     }
@@ -239,7 +239,7 @@ namespace Jallevo.Outlook64
                         if (String.IsNullOrWhiteSpace(address) == false && address.IndexOf('@') != -1) {
                             mail.Recipients.Add(address.Trim());
                         }
-                        else {
+                        else if (!String.IsNullOrWhiteSpace(address)) {
                             throw new Exception("Bad CC-address: " + sCc);
                         }
                     }
