@@ -121,7 +121,7 @@ namespace TordaFen
 
             if (!bRes)
             {
-                return (((string)("0x8100-9A9A-3000" + this._sStatusDelimeter)) + sErrors);   //Mtom Initialise Errors
+                return ("0x8100-9A9A-3000" + this._sStatusDelimeter + sErrors);   //Mtom Initialise Errors
             }
 
             this.MTOM_DataTransferSender.WorkerReportsProgress = true;
@@ -178,7 +178,7 @@ namespace TordaFen
 
             if (!bRes)
             {
-                return (((string)("0x8100-9A9A-8000" + this._sStatusDelimeter)) + sErrors);   //Organization Validate Errors
+                return ("0x8100-9A9A-8000" + this._sStatusDelimeter + sErrors);   //Organization Validate Errors
             }
 
             // The customer id arrives ciphered. Only the decoded digits are used in the remote
@@ -186,17 +186,15 @@ namespace TordaFen
             string sUCI = this.DeCipher(uci.Trim());
             string sUPI = upi.Trim();
 
-            string sDataset = sDatasetId;
+            string sRemoteLocation = this.ConstructRemoteArchiveFoldersLocation(sUCI, sUPI, sSlotUsageName, sDatasetId, sSlotSequenceNumber);
 
-            string sRemoteLocation = this.ConstructRemoteArchiveFoldersLocation(sUCI, sUPI, sSlotUsageName, sDataset, sSlotSequenceNumber);
-
-            long nOffset = (long)0;
+            long nOffset = 0;
             // Offset 0 starts the upload from the beginning of the file. Any non-empty result from
             // SetUpTransmit means the worker was not started.
             string sRes = this.SetUpTransmit(sFullPath, sRemoteLocation, nOffset);
             if (sRes != "")
             {
-                return (string)"0x8100-9A9A-9000";
+                return ("0x8100-9A9A-9000");
             }
             return ("PROCESSING");
         }
@@ -208,7 +206,6 @@ namespace TordaFen
         private string SetUpTransmit(string sLocalFilePathName, string sRemoteLocation, long offset)
         {
             string sCurrentStatus = "";
-            sCurrentStatus = "";
             SenderStatusWriteFile(sCurrentStatus, false, true, true);
             sCurrentStatus = "";
             SenderProgressWriteFile(sCurrentStatus, false, true, true);
@@ -242,8 +239,8 @@ namespace TordaFen
             this.MTOM_DataTransferSender._LocalFilePath = sLocalFilePathName;
             this.MTOM_DataTransferSender._PostTransferHashVerification = true;
             // The offset is passed boxed as the worker argument, so it must stay a long.
-            this.MTOM_DataTransferSender.RunWorkerAsync((object)offset);
-            return (string)"";
+            this.MTOM_DataTransferSender.RunWorkerAsync(offset);
+            return ("");
         }
         /// <summary>
         /// Runs for each progress report. The percentage goes to the status file and the UserState
@@ -251,8 +248,7 @@ namespace TordaFen
         /// </summary>
         private void MTOM_DataTransferSender_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
-            string sMsg = "";
-            sMsg = e.ProgressPercentage.ToString();
+            string sMsg = e.ProgressPercentage.ToString();
             SenderStatusWriteFile(sMsg, true, true, true);
             sMsg = e.UserState.ToString();
             SenderProgressWriteFile(sMsg, true, true, true);
@@ -264,8 +260,7 @@ namespace TordaFen
         /// </summary>
         private void MTOM_DataTransferSender_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            string sCurrentStatus = "";
-            sCurrentStatus = "RCWSender";
+            string sCurrentStatus = "RCWSender";
             SenderStatusWriteFile(sCurrentStatus, true, false, true);
             sCurrentStatus = "RCWSender";
             SenderProgressWriteFile(sCurrentStatus, true, false, true);
@@ -344,11 +339,10 @@ namespace TordaFen
                     myxmlfilestreamLog.Close();
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
                 // All I/O errors are swallowed, so a locked or missing file never reaches the
                 // worker or the COM caller. A message is simply dropped.
-                string sMsg = ex.Message;
             }
             return;
         }
@@ -386,9 +380,8 @@ namespace TordaFen
                     myxmlfilestreamLog.Close();
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string sMsg = ex.Message;
             }
             return;
         }
@@ -429,7 +422,7 @@ namespace TordaFen
 
             if (!bRes)
             {
-                return (((string)("0x8200-DCDC-2000" + this._sStatusDelimeter)) + sErrors);   //Mtom Initialise Errors
+                return ("0x8200-DCDC-2000" + this._sStatusDelimeter + sErrors);   //Mtom Initialise Errors
             }
 
             string sFullPath = sSendFilePathName.Trim();
@@ -476,7 +469,7 @@ namespace TordaFen
 
             if (!bRes)
             {
-                return (((string)("0x8200-DCDC-9000" + this._sStatusDelimeter)) + sErrors);   //Organization Validate Errors
+                return ("0x8200-DCDC-9000" + this._sStatusDelimeter + sErrors);   //Organization Validate Errors
             }
 
             return ("COMPLETED");
@@ -521,7 +514,7 @@ namespace TordaFen
 
             if (!bRes)
             {
-                return (((string)("0x8100-9A9A-3000" + this._sStatusDelimeter)) + sErrors);   //Mtom Initialise Errors
+                return ("0x8100-9A9A-3000" + this._sStatusDelimeter + sErrors);   //Mtom Initialise Errors
             }
 
             //validate the customer & request
@@ -542,7 +535,7 @@ namespace TordaFen
 
             if (!bRes)
             {
-                return (((string)("0x9A00-CBCB-1001" + this._sStatusDelimeter)) + sErrors);   //Organization Validate Errors
+                return ("0x9A00-CBCB-1001" + this._sStatusDelimeter + sErrors);   //Organization Validate Errors
             };
 
             return ("OK-0x0000-0000-0000");
@@ -582,14 +575,14 @@ namespace TordaFen
             }
             if (!bRes)
             {
-                return (((string)("0x8400-BDBD-2000" + this._sStatusDelimeter)) + sErrors); //Mtom Initialise Errors
+                return ("0x8400-BDBD-2000" + this._sStatusDelimeter + sErrors); //Mtom Initialise Errors
             }
             // Registration runs before sErrors is reset, so the error codes returned here carry
             // only the text this call produced.
             bRes = this.MTOM_DataTransferReceiver.RegistrarCustomerRestore(uci, pni, altpni, rui, upi, svc, req, sRecvFileName, sFileSerialNumber, sSlotSequenceNumber, ref sErrors);
             if (!bRes)
             {
-                return (((string)"0x8400-BDBD-3000" + this._sStatusDelimeter) + sErrors);   //Organization Validate Errors
+                return ("0x8400-BDBD-3000" + this._sStatusDelimeter + sErrors);   //Organization Validate Errors
             }
             // After successful registration, any error text gathered so far is replaced with the
             // "SOP" prefix.
@@ -618,16 +611,14 @@ namespace TordaFen
                 sErrors = sErrors + sError + this._sStatusDelimeter;
                 return ("0x8400-BDBD-4000"); //No save folder
             }
-            string sLocalFilePathName = sFullRecvFilePath;
             string sUCI = this.DeCipher(uci.Trim());
             string sUPI = upi.Trim();
-            string sDataset = sDatasetId;
-            string sRemoteLocation = this.ConstructRemoteArchiveFoldersLocation(sUCI, sUPI, sSlotUsageName, sDataset, sSlotSequenceNumber);
-            long nOffset = (long)0;
-            string sRes = this.SetUpReceive(sLocalFilePathName, sRemoteLocation, sFileSerialNumber, nOffset);
+            string sRemoteLocation = this.ConstructRemoteArchiveFoldersLocation(sUCI, sUPI, sSlotUsageName, sDatasetId, sSlotSequenceNumber);
+            long nOffset = 0;
+            string sRes = this.SetUpReceive(sFullRecvFilePath, sRemoteLocation, sFileSerialNumber, nOffset);
             if (sRes != "")
             {
-                return (string)"0x8400-BDBD-8000";
+                return ("0x8400-BDBD-8000");
             }
 
             return ("PROCESSING");
@@ -639,7 +630,6 @@ namespace TordaFen
         private string SetUpReceive(string sLocalFilePathName, string sRemoteLocation, string sFileSerialNumber, long nOffset)
         {
             string sCurrentStatus = "";
-            sCurrentStatus = "";
             ReceiverStatusWriteFile(sCurrentStatus, false, true, true);
             sCurrentStatus = "";
             ReceiverProgressWriteFile(sCurrentStatus, false, true, true);
@@ -667,18 +657,15 @@ namespace TordaFen
             // The completion handler compares this against _LocalFileHash. Both must use the
             // CalculateFileSerialNumber format.
             this.MTOM_DataTransferReceiver._CompareFileHash = sFileSerialNumber;
-            string sFileName = "";
-            sFileName = Path.GetFileName(sLocalFilePathName);
+            string sFileName = Path.GetFileName(sLocalFilePathName);
             this.MTOM_DataTransferReceiver._sRemoteFileName = sFileName;
             //GetFilename
             string sLocalPath = string.Empty;
-            string sLocalPathFile = "";
             // When the local name has no directory part, GetFileName returns it unchanged, and the
             // default temp folder is used instead.
             if (sFileName != sLocalFilePathName)
             {
-                sLocalPathFile = Path.GetDirectoryName(sLocalFilePathName);
-                sLocalPath = sLocalPathFile;
+                sLocalPath = Path.GetDirectoryName(sLocalFilePathName);
             }
             if (string.IsNullOrEmpty(sLocalPath))
             {
@@ -689,13 +676,12 @@ namespace TordaFen
                 this.MTOM_DataTransferReceiver._sLocalSaveFolder = sLocalPath;
             }
             this.MTOM_DataTransferReceiver._PostTransferHashVerification = true;
-            this.MTOM_DataTransferReceiver.RunWorkerAsync((object)nOffset);
-            return (string)"";
+            this.MTOM_DataTransferReceiver.RunWorkerAsync(nOffset);
+            return ("");
         }
         private void MTOM_DataTransferReceiver_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
-            string sMsg = "";
-            sMsg = e.ProgressPercentage.ToString();
+            string sMsg = e.ProgressPercentage.ToString();
             ReceiverStatusWriteFile(sMsg, true, true, true);
             sMsg = e.UserState.ToString();
             ReceiverProgressWriteFile(sMsg, true, true, true);
@@ -706,8 +692,7 @@ namespace TordaFen
         /// </summary>
         private void MTOM_DataTransferReceiver_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            string sCurrentStatus = "";
-            sCurrentStatus = "RCWReceiver";
+            string sCurrentStatus = "RCWReceiver";
             ReceiverStatusWriteFile(sCurrentStatus, true, false, true);
             sCurrentStatus = "RCWReceiver";
             ReceiverProgressWriteFile(sCurrentStatus, true, false, true);
@@ -785,9 +770,8 @@ namespace TordaFen
                     myxmlfilestreamLog.Close();
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string sMsg = ex.Message;
             }
             return;
         }
@@ -825,9 +809,8 @@ namespace TordaFen
                     myxmlfilestreamLog.Close();
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string sMsg = ex.Message;
             }
             return;
         }
@@ -911,9 +894,8 @@ namespace TordaFen
                     sDeciphered = sDeciphered + sDe;
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                string sMsg = ex.Message;
             }
             return (sDeciphered);
         }
