@@ -108,10 +108,8 @@ namespace Jallevo.HMRC.MTD {
         public bool ReadFromFile() {
 
             // Load Data from xml file
-           string somesource = sourceFile;
-
             // A null result means nothing usable was read, and the method reports false.
-            IncomesExpenses = Xml.DeserializeFromFile<SelfEmployment>(somesource);
+            IncomesExpenses = Xml.DeserializeFromFile<SelfEmployment>(sourceFile);
 
             if (IncomesExpenses == null) {
 
@@ -315,7 +313,6 @@ namespace Jallevo.HMRC.MTD {
         public string getIncomes2() {
 
             string output = "";
-            Incomes inc = new Incomes() {turnover=new Turnover() { amount = 0.00},other= new Other() { amount = 0.00} };
 
             try {
 

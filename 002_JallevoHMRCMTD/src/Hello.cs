@@ -119,10 +119,7 @@ namespace Jallevo.HMRC.MTD
         private string ExpiresIn { get; set; }
         private string TestUser { get; set; }  // at the moment this is full text from Hmrc for create test user API
         private string TestOrganisation { get; set; } // at the moment this is full text from Hmrc for create Organisation API
-        /// <summary>
-        /// The default of 30 matches ACTIVITY_ViewVAT.
-        /// </summary>
-        public byte ProcessID { get; set; } = 30;
+        public byte ProcessID { get; set; } = ACTIVITY_ViewVAT;
 
         //gettEST AND SET METHODS
         public string VatFrom { get; set; } = "2018-01-01";
@@ -316,9 +313,9 @@ namespace Jallevo.HMRC.MTD
         /// </summary>    
         /// <param name="message">Parameter is a string for progressupdate</param>
         private void LogRequest(string message)
-        { Subscribe("Request  time: " + DateTime.Now.ToLongTimeString().ToString() + " : " + message); }
+        { Subscribe("Request  time: " + DateTime.Now.ToLongTimeString() + " : " + message); }
         private void LogResponse(string message)
-        { Subscribe("Response time: " + DateTime.Now.ToLongTimeString().ToString() + " : " + message); }
+        { Subscribe("Response time: " + DateTime.Now.ToLongTimeString() + " : " + message); }
         private string _liabilitiesUri()
         { return this.LiabilitiesUri.Replace("{vrn}", Vrn); }
         private string _getVatLiabilities()
@@ -451,10 +448,9 @@ namespace Jallevo.HMRC.MTD
             }
             // Lets of be Tap friendly and raise the event
             FireDelegate(success + " : " + action + " : " + ProgressUpdate);
-            var v = data.Length;
             // The task result is the number of body bytes sent, for example "250" for a 250-byte
             // return. It does not carry the server response, which is in ProgressUpdate.
-            return Task.FromResult(v.ToString());
+            return Task.FromResult(data.Length.ToString());
         }
 
        
@@ -619,8 +615,7 @@ namespace Jallevo.HMRC.MTD
                 // Handle generic framework error here
                 throw;
             }
-            var v = data.Length;
-            return Task.FromResult(v.ToString());
+            return Task.FromResult(data.Length.ToString());
         }
 
         public string UpdateEUpdatePeriods()
@@ -676,8 +671,7 @@ namespace Jallevo.HMRC.MTD
                             }
                     }
             }
-            var v = data.Length;
-            return Task.FromResult(v.ToString());
+            return Task.FromResult(data.Length.ToString());
         }
 
         //11Sept
@@ -725,8 +719,7 @@ namespace Jallevo.HMRC.MTD
                         }
                 }
             }
-            var v = data.Length;
-            return Task.FromResult(v.ToString());
+            return Task.FromResult(data.Length.ToString());
         }
 
         public string GetBusinessPeriods()
@@ -850,19 +843,15 @@ namespace Jallevo.HMRC.MTD
                         }
                 }
             }
-            var v = data.Length;
-            return Task.FromResult(v.ToString());
+            return Task.FromResult(data.Length.ToString());
         }
 
         private Task<string> _createOrganisation(string endPointuri, string jdata)
         {
-            string orgUri = endPointuri;
-            var jsonData = jdata;
-
             string access_token = _getToken();
-            var postReq = new requestBroker<httpPost>() { baseUri = BaseUri, endPoint = orgUri, token = access_token };
+            var postReq = new requestBroker<httpPost>() { baseUri = BaseUri, endPoint = endPointuri, token = access_token };
             var request = postReq.GetRequest();
-            var data = Encoding.ASCII.GetBytes(jsonData);
+            var data = Encoding.ASCII.GetBytes(jdata);
             request.ContentLength = data.Length;
             var requestStream = request.GetRequestStream();
             var jsonResponse = "";
@@ -890,8 +879,7 @@ namespace Jallevo.HMRC.MTD
                         }
                 }
             }
-            var v = data.Length;
-            return Task.FromResult(v.ToString());
+            return Task.FromResult(data.Length.ToString());
         }
 
         private Task<string> _createOrganisation()
@@ -937,8 +925,7 @@ namespace Jallevo.HMRC.MTD
                         }
                 }
             }
-            var v = data.Length;
-            return Task.FromResult(v.ToString());
+            return Task.FromResult(data.Length.ToString());
         }
 
         //** NI Number format was incorrect / Tax Year format was wrong
@@ -1079,8 +1066,7 @@ namespace Jallevo.HMRC.MTD
                     // All three keys must be present in the reply. A missing key throws
                     // KeyNotFoundException, which the WebException handler does not catch.
                     Dictionary<string, string> tokenEndpointDecoded = JsonConvert.DeserializeObject<Dictionary<string, string>>(responseText);
-                    string access_token = tokenEndpointDecoded["access_token"];
-                    AccessToken = access_token;
+                    AccessToken = tokenEndpointDecoded["access_token"];
                     FreshToken = tokenEndpointDecoded["refresh_token"];
                     ExpiresIn = tokenEndpointDecoded["expires_in"];
                     success = 1;
@@ -1162,8 +1148,7 @@ namespace Jallevo.HMRC.MTD
                     // read response body
                     string responseText = await reader.ReadToEndAsync();
                     Dictionary<string, string> tokenEndpointDecoded = JsonConvert.DeserializeObject<Dictionary<string, string>>(responseText);
-                    string access_token = tokenEndpointDecoded["access_token"];
-                    AccessToken = access_token;
+                    AccessToken = tokenEndpointDecoded["access_token"];
                     FreshToken = tokenEndpointDecoded["refresh_token"];
                     ExpiresIn = tokenEndpointDecoded["expires_in"];
                     success = 1;

@@ -19,10 +19,9 @@ namespace Jallevo.HMRC.MTD
         }
         public bool ReadFromFile()
         {
-            string file = this.sourceFile;
             // RawData is replaced on every read, so a failed read leaves it null rather than
             // holding older figures.
-            RawData = Xml.DeserializeFromFile<vatrawdata>(file);
+            RawData = Xml.DeserializeFromFile<vatrawdata>(this.sourceFile);
 
             if (RawData == null)
             {
@@ -34,11 +33,9 @@ namespace Jallevo.HMRC.MTD
 
         public string GetData()
         {
-            string file = this.sourceFile;
-
             // When the file is missing nothing is read and the previous Json.data is returned
             // unchanged.
-            if (File.Exists(file))
+            if (File.Exists(this.sourceFile))
             {
                 this.ReadFromFile();
 
@@ -79,11 +76,8 @@ namespace Jallevo.HMRC.MTD
 
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                // The exception text is kept only in a local, so the caller sees just the null
-                // result.
-                var ex = e.GetBaseException().ToString();
             }
 
             return d;

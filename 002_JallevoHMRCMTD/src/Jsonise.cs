@@ -14,7 +14,6 @@ namespace Jallevo.HMRC.MTD
         /// </summary>
         public bool isJson(string jsonString)
         {
-            string _out = jsonString;
             bool _isJson = false;
 
             try
@@ -22,23 +21,15 @@ namespace Jallevo.HMRC.MTD
                 if (!string.IsNullOrWhiteSpace(jsonString))
                 {
 
-                    _out = JsonValue.Parse(jsonString).ToString();
+                    JsonValue.Parse(jsonString);
 
                     _isJson = true;
                 }
 
 
             }
-            catch (FormatException f)
+            catch (Exception)
             {
-
-                _out = f.ToString();
-
-            }
-            catch (Exception e)
-            {
-                _out = e.ToString();
-
             }
 
 

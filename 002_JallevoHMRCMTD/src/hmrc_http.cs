@@ -35,8 +35,6 @@ namespace Jallevo.HMRC.MTD {
         /// </summary>
         HttpWebRequest _create(string url) {
 
-            var error = "";
-
             // Adds TLS 1.1 and 1.2 to the process-wide protocols without removing existing ones.
             ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
@@ -79,8 +77,7 @@ namespace Jallevo.HMRC.MTD {
 
                 System.Diagnostics.Debug.WriteLine(trackingString);
 
-            } catch (Exception e) {
-                error = e.ToString();
+            } catch (Exception) {
             }
 
 
