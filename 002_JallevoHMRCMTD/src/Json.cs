@@ -15,9 +15,7 @@ namespace Jallevo.HMRC.MTD {
         public string[] serviceNames = new string[] { "agent-services" };
 
     }
-}
 
-namespace Jallevo.HMRC.MTD {
     /// <summary>
     /// Service names requested when creating an organisation test user.
     /// </summary>

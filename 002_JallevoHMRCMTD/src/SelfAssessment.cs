@@ -17,9 +17,6 @@ namespace Jallevo.HMRC.MTD {
     }
 
 
-}
-
-namespace Jallevo.HMRC.MTD {
     /// <summary>
     /// The details of a self-employment business, as HMRC takes them.
     /// </summary>
