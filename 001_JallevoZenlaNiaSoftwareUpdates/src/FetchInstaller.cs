@@ -10,13 +10,12 @@ namespace Jallevo.ZenlaNia.SoftwareUpdates {
         public string Fetch(int productid, string url, string username, string password, int accno)
         {
             try {                
-                object result = new object(); 
                 ProductReleaseDetails pd = new ProductReleaseDetails();
                 pd.Url = url;                            
                 ServiceAssist serviceassist = new ServiceAssist(username , password);
                 
                 string usertoken = pd.GetToken();
-                if (usertoken.ToString().Trim().Length > 0)
+                if (usertoken.Trim().Length > 0)
                 {                    
                      return pd.GetFileHash(productid , serviceassist.GetKey(usertoken), serviceassist.GetServiceName(), accno);
                 }

@@ -16,7 +16,7 @@ namespace Jallevo.ZenlaNia.SoftwareUpdates {
                 pd.Url = url;                           
                 ServiceAssist serviceassist = new ServiceAssist(username , password);                
                 string usertoken = pd.GetToken();
-                if (usertoken.ToString().Trim().Length > 0)
+                if (usertoken.Trim().Length > 0)
                 {
                     result = pd.GetReleaseDetails(productid, serviceassist.GetKey(usertoken), serviceassist.GetServiceName(), accno);
                 }

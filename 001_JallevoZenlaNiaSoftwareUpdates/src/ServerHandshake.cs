@@ -11,12 +11,11 @@ namespace Jallevo.ZenlaNia.SoftwareUpdates {
         {
             try
             {
-                object result = new object();
                 ProductReleaseDetails pd = new ProductReleaseDetails();
                 pd.Url = url;               
                 ServiceAssist serviceassist = new ServiceAssist(username , password);                
                 string usertoken = pd.GetToken();
-                if (usertoken.ToString().Trim().Length > 0)
+                if (usertoken.Trim().Length > 0)
                 {
                     return pd.Handshake(productid, serviceassist.GetKey(usertoken), serviceassist.GetServiceName(), accno);
                 }

@@ -5,9 +5,9 @@ using System.Security.Permissions;
 
 namespace Jallevo.ZenlaNia.SoftwareUpdates
 {
-    class clsefcc
+    class AccountCipher
     {
-        internal string cs(int account)
+        internal string Cipher(int account)
         {
             string lclAcc = account.ToString().Trim();
             string lclRet = String.Empty;
