@@ -146,8 +146,6 @@ namespace Jallevo.XML.Utilities
 			{
                 try
                 {
-                    int cnt = scoll.Count;
-
                     XmlReaderSettings settings = new XmlReaderSettings();
                     settings.ValidationType = ValidationType.Schema;
                     settings.ValidationEventHandler += new ValidationEventHandler(LocalValidationEventHandler);
