@@ -4,7 +4,6 @@ using System.IO;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using PdfSharp.Drawing;
-using PdfSharp.Fonts;
 using PdfSharp.Pdf.Content;
 using PdfSharp.Pdf.Content.Objects;
 
@@ -25,8 +24,6 @@ namespace Jallevo.pdfDocsMerger
             // Order follows whatever Directory.GetFiles returns, which is not guaranteed sorted.
             String[] pdfs = Directory.GetFiles(FullPath, "*.pdf", SearchOption.AllDirectories);
             PdfDocument outPdf = new PdfDocument();
-            GlobalFontSettings.FallbackFontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
-            XFont font = new XFont("Verdana", 40, XFontStyleEx.Bold);
             
             foreach (string pdf in pdfs)
             {
