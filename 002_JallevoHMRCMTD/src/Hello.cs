@@ -663,7 +663,7 @@ namespace Jallevo.HMRC.MTD
                         if (e.Response is HttpWebResponse responses)
                             using (StreamReader reader = new System.IO.StreamReader(responses.GetResponseStream()))
                             {
-                                var messages = new StreamReader(responses.GetResponseStream()).ReadToEnd();
+                                var messages = reader.ReadToEnd();
                                 // The error body is parsed as JSON and written back out, so a body
                                 // that is not JSON throws here.
                                 dynamic r = JsonConvert.DeserializeObject(messages);
@@ -713,7 +713,7 @@ namespace Jallevo.HMRC.MTD
                     if (e.Response is HttpWebResponse responses)
                         using (StreamReader reader = new System.IO.StreamReader(responses.GetResponseStream()))
                         {
-                            var messages = new StreamReader(responses.GetResponseStream()).ReadToEnd();
+                            var messages = reader.ReadToEnd();
                             dynamic response = JsonConvert.DeserializeObject(messages);
                             ProgressUpdate = response.ToString();
                         }
@@ -835,7 +835,7 @@ namespace Jallevo.HMRC.MTD
                     if (e.Response is HttpWebResponse responses)
                         using (StreamReader reader = new System.IO.StreamReader(responses.GetResponseStream()))
                         {
-                            var messages = new StreamReader(responses.GetResponseStream()).ReadToEnd();
+                            var messages = reader.ReadToEnd();
                             dynamic response = JsonConvert.DeserializeObject(messages);
                             // Only the "message" property of the error JSON is kept. If that
                             // property is absent, TestOrganisation becomes null.
@@ -873,7 +873,7 @@ namespace Jallevo.HMRC.MTD
                     if (e.Response is HttpWebResponse responses)
                         using (StreamReader reader = new System.IO.StreamReader(responses.GetResponseStream()))
                         {
-                            var messages = new StreamReader(responses.GetResponseStream()).ReadToEnd();
+                            var messages = reader.ReadToEnd();
                             dynamic response =JsonConvert.DeserializeObject(messages);
                             TestOrganisation = response.message;
                         }
@@ -919,7 +919,7 @@ namespace Jallevo.HMRC.MTD
                     if (e.Response is HttpWebResponse responses)
                         using (StreamReader reader = new System.IO.StreamReader(responses.GetResponseStream()))
                         {
-                            var messages = new StreamReader(responses.GetResponseStream()).ReadToEnd();
+                            var messages = reader.ReadToEnd();
                             dynamic response = JsonConvert.DeserializeObject(messages);
                             TestOrganisation = response.message;
                         }
@@ -969,7 +969,7 @@ namespace Jallevo.HMRC.MTD
                     if (e.Response is HttpWebResponse responses)
                         using (StreamReader reader = new System.IO.StreamReader(responses.GetResponseStream()))
                         {
-                            var messages = new StreamReader(responses.GetResponseStream()).ReadToEnd();
+                            var messages = reader.ReadToEnd();
                             dynamic response = JsonConvert.DeserializeObject(messages);
                             ProgressUpdate = response.ToString();
                         }
@@ -1014,7 +1014,7 @@ namespace Jallevo.HMRC.MTD
                     if (e.Response is HttpWebResponse responses)
                         using (StreamReader reader = new System.IO.StreamReader(responses.GetResponseStream()))
                         {
-                            var messages = new StreamReader(responses.GetResponseStream()).ReadToEnd();
+                            var messages = reader.ReadToEnd();
                             dynamic response = JsonConvert.DeserializeObject(messages);
                             // Only the "message" property of the error JSON is kept in TestUser.
                             TestUser = response.message;

@@ -65,11 +65,8 @@ namespace Jallevo.HMRC.MTD {
                             string result = resreader.ReadToEnd();
 
 
-                            string myResult = string.Format("{0}", result);
-
-
                             // now de-serialise json response
-                            Dictionary<string, string> tokenEndpointDecoded = JsonConvert.DeserializeObject<Dictionary<string, string>>(myResult);
+                            Dictionary<string, string> tokenEndpointDecoded = JsonConvert.DeserializeObject<Dictionary<string, string>>(result);
 
                             // A body without "message", or with non-string values, throws. The
                             // outer catch then turns that into the exception message.
@@ -89,7 +86,7 @@ namespace Jallevo.HMRC.MTD {
 
                                 using (var reader = new System.IO.StreamReader(resp.GetResponseStream())) {
 
-                                    var objText = new System.IO.StreamReader(resp.GetResponseStream()).ReadToEnd();
+                                    var objText = reader.ReadToEnd();
 
                                     dynamic data = JsonConvert.DeserializeObject(objText);
 
